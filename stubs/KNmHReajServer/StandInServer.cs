@@ -110,12 +110,13 @@ namespace KNmHReajServer
 			string op = action.Substring(action.LastIndexOf('/') + 1);
 			var method = typeof(IKNmHReajWCF).GetMethod(op);
 			var parameters = method.GetParameters();
+			var inputs = parameters.Where(p => !p.IsOut).ToArray();
 			var args = new object[parameters.Length];
 			var body = request.GetReaderAtBodyContents();
 			body.ReadStartElement(op, Ns);
-			foreach (var p in parameters.Where(p => !p.IsOut))
+			foreach (var p in inputs)
 				args[p.Position] = Serializer(p.ParameterType, p.Name).ReadObject(body);
-			string line = op + " " + string.Join(" ", parameters.Where(p => !p.IsOut).Select(p => Format(args[p.Position])));
+			string line = op + " " + string.Join(" ", inputs.Select(p => Format(args[p.Position])));
 			lock (Lines) Lines.Add(line);
 			if (output != null) output.WriteLine(line);
 
