@@ -61,7 +61,7 @@ namespace KactusServiceBridge{
 
 		/// <summary>
 		/// Must be called before any other member, because com is null until it runs. Each call
-		/// replaces com with a new channel.
+		/// aborts the previous channel, which may be broken, and replaces com with a new one.
 		/// </summary>
 		public void Set_Appserver( string valueA ,  string valueB)
 		{
@@ -73,6 +73,8 @@ namespace KactusServiceBridge{
 
             var chann = channelFactory.Channel;
 
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = chann;
 
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Threading;
 using KactusServiceBridge;
 using KNmHReajServer;
 using Xunit;
@@ -47,14 +48,16 @@ public class ServiceBridgeTests : IDisposable
 	}
 
 	[Fact]
-	public void Set_Appserver_PointsTheBridgeAtTheNamedServer()
+	public void Set_Appserver_PointsTheBridgeAtTheNamedServerAndReleasesTheOldChannel()
 	{
+		Login();
 		using (var other = new StandInServer(0))
 		{
 			bridge.Set_Appserver("localhost:" + other.Port, "KNmHReajWCF");
 			Login();
 			Assert.Equal("ProgramLogin [ana,clave]", other.Lines.Single());
-			Assert.Empty(server.Lines);
+			Assert.Equal(new[] { "ProgramLogin [ana,clave]" }, server.Lines);
+			Assert.True(SpinWait.SpinUntil(() => server.Connections == 0, 5000));
 		}
 	}
 

@@ -26,6 +26,8 @@ namespace KNmHReajServer
 		/// <summary>One line for each call served: the operation and the values it received.</summary>
 		public readonly List<string> Lines = new List<string>();
 		public int Port { get; private set; }
+		/// <summary>Connections that neither side has closed yet.</summary>
+		public int Connections { get { lock (clients) return clients.Count; } }
 
 		public StandInServer(int port, TextWriter output = null)
 		{
@@ -78,6 +80,7 @@ namespace KNmHReajServer
 			}
 			catch (Exception) { }
 			client.Close();
+			lock (clients) clients.Remove(client);
 		}
 
 		static byte[] Read(Stream s, int count)
