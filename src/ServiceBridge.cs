@@ -17,7 +17,7 @@ namespace KactusServiceBridge{
 	[ProgId("KNmHReajBD.KNmHReaj")]
 	public class ServiceBridge : IServiceBridge , Midas.IAppServer, IDisposable 
 	{
-		ServiceReference.IKNmHReajWCF com;
+		ServiceReference.IKNmHReajWCF appServer;
         /// <summary>
         /// Text sent to the caller when a call fails on a timeout or lost connection and is not
         /// retried. It asks the user to log in again.
@@ -60,8 +60,8 @@ namespace KactusServiceBridge{
 		}
 
 		/// <summary>
-		/// Must be called before any other member, because com is null until it runs. Each call
-		/// aborts the previous channel, which may be broken, and replaces com with a new one.
+		/// Must be called before any other member, because appServer is null until it runs. Each call
+		/// aborts the previous channel, which may be broken, and replaces appServer with a new one.
 		/// </summary>
 		public void Set_Appserver( string valueA ,  string valueB)
 		{
@@ -73,9 +73,9 @@ namespace KactusServiceBridge{
 
             var chann = channelFactory.Channel;
 
-            if (com != null)
-                ((IClientChannel)com).Abort();
-            com = chann;
+            if (appServer != null)
+                ((IClientChannel)appServer).Abort();
+            appServer = chann;
 
         }
 
@@ -91,7 +91,7 @@ namespace KactusServiceBridge{
 		{
             try
             {
-                object result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = this.appServer.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (result == null)
                 {
                     // A null result becomes DBNull so the COM caller receives a null variant
@@ -110,7 +110,7 @@ namespace KactusServiceBridge{
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = this.appServer.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (result == null)
                     return DBNull.Value;
                 return result;
@@ -118,7 +118,7 @@ namespace KactusServiceBridge{
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = this.appServer.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (result == null)
                     return DBNull.Value;
                 return result;
@@ -151,7 +151,7 @@ namespace KactusServiceBridge{
 
             try
             {
-                object result = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oo, ref OwnerData);
+                object result = this.appServer.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oo, ref OwnerData);
                 // The caller's Params is always reset to "". Any values the service returns
                 // through oo are not passed back.
                 Params = "";
@@ -164,14 +164,14 @@ namespace KactusServiceBridge{
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object result = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oo, ref OwnerData);
+                object result = this.appServer.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oo, ref OwnerData);
                 Params = "";
                 return result;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object result = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oo, ref OwnerData);
+                object result = this.appServer.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oo, ref OwnerData);
                 Params = "";
                 return result;
             }
@@ -205,7 +205,7 @@ namespace KactusServiceBridge{
 
             try
             {
-                return this.com.AS_DataRequest(ProviderName, oo);
+                return this.appServer.AS_DataRequest(ProviderName, oo);
             }
             catch (FaultException ex)
             {
@@ -216,7 +216,7 @@ namespace KactusServiceBridge{
                 // Only CommunicationException triggers a reconnect here. A timeout is reported
                 // with the Message text and is not retried.
                 InicializaServer();
-                return this.com.AS_DataRequest(ProviderName, oo);
+                return this.appServer.AS_DataRequest(ProviderName, oo);
             }
             catch (TimeoutException ex)
             {
@@ -235,7 +235,7 @@ namespace KactusServiceBridge{
 
             try
             {
-                return this.com.AS_GetProviderNames();
+                return this.appServer.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -244,7 +244,7 @@ namespace KactusServiceBridge{
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                return this.com.AS_GetProviderNames();
+                return this.appServer.AS_GetProviderNames();
             }
             catch (TimeoutException ex)
             {
@@ -261,7 +261,7 @@ namespace KactusServiceBridge{
 		{
             try
             {
-                return this.com.AS_GetParams(ProviderName, ref OwnerData);
+                return this.appServer.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -270,7 +270,7 @@ namespace KactusServiceBridge{
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                return this.com.AS_GetParams(ProviderName, ref OwnerData);
+                return this.appServer.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -288,7 +288,7 @@ namespace KactusServiceBridge{
 
             try
             {
-                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return this.appServer.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -297,7 +297,7 @@ namespace KactusServiceBridge{
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return this.appServer.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -320,7 +320,7 @@ namespace KactusServiceBridge{
 
             try
             {
-                this.com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                this.appServer.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -358,7 +358,7 @@ namespace KactusServiceBridge{
 
                 object[] outData;
 
-                var x = this.com.ProgramLogin(oo, out outData, out p_txtError);
+                var x = this.appServer.ProgramLogin(oo, out outData, out p_txtError);
 
                 p_data_out = outData;
                 return x;
@@ -408,7 +408,7 @@ namespace KactusServiceBridge{
             {
 
                 object[] outData;
-                var x = this.com.Generic(oo, out outData);
+                var x = this.appServer.Generic(oo, out outData);
                 pDataOUT = outData;
                 return x;
             }
@@ -443,7 +443,7 @@ namespace KactusServiceBridge{
 
             try
             {
-                return this.com.BuscarFechaServidor();
+                return this.appServer.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -469,7 +469,7 @@ namespace KactusServiceBridge{
 
             try
             {
-                this.com.ActualizarSalidas(pStCodProg);
+                this.appServer.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException ex)
             {
@@ -499,7 +499,7 @@ namespace KactusServiceBridge{
                 object[] oo = (object[])pArrPrograma;
 
                 object[] outData;
-                this.com.BuscarPathProgramaArreglo(oo, pStParams, pStTipUsua, pStCodUsua, out outData);
+                this.appServer.BuscarPathProgramaArreglo(oo, pStParams, pStTipUsua, pStCodUsua, out outData);
                 pDataOUT = outData;
             }
             catch (FaultException ex)
@@ -529,7 +529,7 @@ namespace KactusServiceBridge{
 
                 object[] oo = (object[])pDataIN;
 
-                return this.com.GenerarRMT(oo);
+                return this.appServer.GenerarRMT(oo);
 
             }
             catch (FaultException ex)
@@ -555,7 +555,7 @@ namespace KactusServiceBridge{
             try
             {
                 object[] oo = (object[])pDataIN;
-                this.com.AsignaEmpresa(oo);
+                this.appServer.AsignaEmpresa(oo);
             }
             catch (FaultException ex)
             {
@@ -586,7 +586,7 @@ namespace KactusServiceBridge{
                 object[] oo = (object[])pDataIN;
 
                 object[] outData;
-                var res = this.com.EjecutarSQL(oo, out outData, out pStError);
+                var res = this.appServer.EjecutarSQL(oo, out outData, out pStError);
                 pDataOUT = outData;
                 return res;
             }
@@ -601,7 +601,7 @@ namespace KactusServiceBridge{
                     object[] oo = (object[])pDataIN;
 
                     object[] outData;
-                    var res = this.com.EjecutarSQL(oo, out outData, out pStError);
+                    var res = this.appServer.EjecutarSQL(oo, out outData, out pStError);
                     pDataOUT = outData;
                     return res;
                 
@@ -613,7 +613,7 @@ namespace KactusServiceBridge{
                 object[] oo = (object[])pDataIN;
 
                 object[] outData;
-                var res = this.com.EjecutarSQL(oo, out outData, out pStError);
+                var res = this.appServer.EjecutarSQL(oo, out outData, out pStError);
                 pDataOUT = outData;
                 return res;
             }
@@ -628,11 +628,11 @@ namespace KactusServiceBridge{
         {
             // Close on a faulted channel throws, so a faulted channel is aborted instead. The
             // proxy is cast to IClientChannel to reach its state.
-            if (com != null)
-                if (((IClientChannel)com).State == CommunicationState.Faulted)
-                    ((IClientChannel)com).Abort();
+            if (appServer != null)
+                if (((IClientChannel)appServer).State == CommunicationState.Faulted)
+                    ((IClientChannel)appServer).Abort();
                 else
-                    ((IClientChannel)com).Close();
+                    ((IClientChannel)appServer).Close();
         }
 
 	}
