@@ -14,7 +14,7 @@ namespace KactusServiceBridge
         /// <summary>
         /// Must be called first, since it creates the channel used by every other member.
         /// </summary>
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String server, String service);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -37,8 +37,8 @@ namespace KactusServiceBridge{
         /// Endpoint settings kept from Set_Appserver so a reconnect can build a new channel with
         /// the same values.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_service;
 
         /// <summary>
         /// Builds a new channel and repeats the stored login. The contract requires a session, so a
@@ -49,7 +49,7 @@ namespace KactusServiceBridge{
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(this.g_valueA, this.g_valueB);
+            Set_Appserver(this.g_server, this.g_service);
             if (ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
                 throw new COMException(this.g_Txterror);
         }
@@ -63,12 +63,12 @@ namespace KactusServiceBridge{
 		/// Must be called before any other member, because appServer is null until it runs. Each call
 		/// aborts the previous channel, which may be broken, and replaces appServer with a new one.
 		/// </summary>
-		public void Set_Appserver( string valueA ,  string valueB)
+		public void Set_Appserver( string server ,  string service)
 		{
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
 
-            var channelFactory = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmHReajWCF>(valueA, valueB);
+            var channelFactory = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmHReajWCF>(server, service);
 
 
             var chann = channelFactory.Channel;
