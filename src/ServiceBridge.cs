@@ -68,14 +68,11 @@ namespace KactusServiceBridge{
             g_server = server;
             g_service = service;
 
-            var channelFactory = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmHReajWCF>(server, service);
-
-
-            var chann = channelFactory.Channel;
+            var serviceWrapper = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmHReajWCF>(server, service);
 
             if (appServer != null)
                 ((IClientChannel)appServer).Abort();
-            appServer = chann;
+            appServer = serviceWrapper.Channel;
 
         }
 
@@ -358,10 +355,10 @@ namespace KactusServiceBridge{
 
                 object[] outData;
 
-                var x = this.appServer.ProgramLogin(oo, out outData, out p_txtError);
+                var result = this.appServer.ProgramLogin(oo, out outData, out p_txtError);
 
                 p_data_out = outData;
-                return x;
+                return result;
             }
             catch (FaultException ex)
             {
@@ -408,9 +405,9 @@ namespace KactusServiceBridge{
             {
 
                 object[] outData;
-                var x = this.appServer.Generic(oo, out outData);
+                var result = this.appServer.Generic(oo, out outData);
                 pDataOUT = outData;
-                return x;
+                return result;
             }
             catch (FaultException ex)
             {
